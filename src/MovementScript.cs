@@ -1,0 +1,13 @@
+using UnityEngine;
+using System.Collections;
+
+public class MovementScript : MonoBehaviour {
+	public float waitTime;
+	public bool independent;
+
+
+	//Dummy zug√ºgung
+	public virtual IEnumerator MoveUpAndDown() {
+		yield return new WaitForSeconds(1);
+	}
+}
