@@ -25,6 +25,7 @@ namespace Steamworks
                     storedAchievements.Add(name);
                 }
             }
+            recordedAchievements.Clear();
             return true;
         }
     }
