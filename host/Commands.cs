@@ -144,7 +144,9 @@ namespace Host
             Console.WriteLine("scene " + Engine.SceneName);
             foreach (GameObject go in Engine.Objects)
             {
-                if (!go.activeInHierarchy)
+                // What a disabled canvas holds is not shown.
+                Canvas canvas = go.GetComponentInParent<Canvas>();
+                if (!go.activeInHierarchy || canvas != null && !canvas.enabled)
                     continue;
                 Text text = go.GetComponent<Text>();
                 Slider slider = go.GetComponent<Slider>();

@@ -31,7 +31,6 @@ namespace Host
             map.crystalLight = Prefabs.CrystalLight();
             map.stoneChance = 0.2f;
             map.respawnTime = 2;
-            map.wallMaterial = new Material((Shader)null);
             map.stoneMaterial = new Material((Shader)null);
             map.crystalMaterial = new Material((Shader)null);
             map.blockMaterial = new Material((Shader)null);

@@ -142,6 +142,7 @@ namespace Host
             GameObject flash = Part("FlashLight", cam.transform, Vector3.zero);
             player.flash = flash.AddComponent<FlashLightScript>();
             player.flash.flash = flash.AddComponent<Light>();
+            player.flash.flash.enabled = false;
             player.flash.on = flash.AddComponent<AudioSource>();
             player.flash.off = flash.AddComponent<AudioSource>();
             GameObject arms = Part("Arms", cam.transform, Vector3.zero);
@@ -159,7 +160,7 @@ namespace Host
             sides.transform.localScale = new Vector3(1, 3, 1);
             GameObject fog = Part("FogMarker", root.transform, Vector3.zero);
             fog.layer = PlayerLayer;
-            Box(fog, Vector3.zero, new Vector3(3, 4, 1), true);
+            Box(fog, Vector3.zero, new Vector3(3, 4, 3), true);
             fog.AddComponent<FogMarkerScript>();
 
             player.audioStep = root.AddComponent<AudioSource>();
@@ -308,8 +309,8 @@ namespace Host
             Box(hitter, Vector3.zero, new Vector3(0.6f, 1.5f, 0.6f), true);
             PlayerHitter playerHitter = hitter.AddComponent<PlayerHitter>();
             playerHitter.owner = enemy;
-            playerHitter.damage = 8;
-            playerHitter.hitPower = 1.5f;
+            playerHitter.damage = 6;
+            playerHitter.hitPower = 1;
             enemy.angrySpeed = 3;
             enemy.jumpPower = 5.5f;
             root.transform.rotation = Quaternion.Euler(0, 90, 0);

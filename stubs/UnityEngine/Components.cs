@@ -199,6 +199,17 @@ namespace UnityEngine
         public int width { get; internal set; }
         public int height { get; internal set; }
 
+        internal Texture2D() { }
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color[width * height];
+        }
+
+        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+
         /// <summary>
         /// y = 0 is the bottom row; coordinates out of range are clamped.
         /// </summary>

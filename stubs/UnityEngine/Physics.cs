@@ -256,7 +256,11 @@ namespace UnityEngine
                 }
             }
             foreach (var pair in current.Keys)
-                SendPair(pair, triggerPairs.ContainsKey(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+            {
+                if (!triggerPairs.ContainsKey(pair))
+                    SendPair(pair, "OnTriggerEnter");
+                SendPair(pair, "OnTriggerStay");
+            }
             foreach (var pair in triggerPairs.Keys.Where(p => !current.ContainsKey(p)).ToList())
                 SendPair(pair, "OnTriggerExit");
             triggerPairs = current;
