@@ -96,6 +96,8 @@ namespace UnityEngine
             components.Add(component);
             if (component is MonoBehaviour behaviour)
                 Engine.behaviours.Add(behaviour);
+            if (component is Collider collider)
+                Engine.colliders.Add(collider);
         }
 
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }

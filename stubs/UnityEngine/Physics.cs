@@ -127,20 +127,24 @@ namespace UnityEngine
 
         static Dictionary<(Collider, Collider), bool> triggerPairs = new Dictionary<(Collider, Collider), bool>();
         static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+        // The world boxes of the last step: queries see the physics as the last step left it.
+        static List<(Collider collider, Bounds box)> world = new List<(Collider, Bounds)>();
 
         internal static void Reset()
         {
             triggerPairs.Clear();
             contacts.Clear();
+            world.Clear();
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = new RaycastHit { distance = float.PositiveInfinity };
             Vector3 dir = direction.normalized;
-            foreach (Collider collider in Colliders().Where(c => !c.isTrigger && (layerMask & (1 << c.gameObject.layer)) != 0))
+            foreach (var (collider, box) in world)
             {
-                Bounds box = collider.bounds;
+                if (collider.isTrigger || (layerMask & (1 << collider.gameObject.layer)) == 0 || !collider.Live)
+                    continue;
                 Vector3 min = box.min, max = box.max;
                 if (origin.x > min.x && origin.x < max.x && origin.y > min.y && origin.y < max.y && origin.z > min.z && origin.z < max.z)
                     continue;
@@ -164,11 +168,6 @@ namespace UnityEngine
             return hitInfo.collider != null;
         }
 
-        static List<Collider> Colliders()
-        {
-            return Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Collider>()).Where(c => c.enabled).ToList();
-        }
-
         static float Volume(Bounds a, Bounds b)
         {
             return Overlap(a, b, out Vector3 depth) ? depth.x * depth.y * depth.z : 0;
@@ -177,9 +176,10 @@ namespace UnityEngine
         static bool Overlap(Bounds a, Bounds b, out Vector3 depth)
         {
             depth = new Vector3();
+            Vector3 aMin = a.min, aMax = a.max, bMin = b.min, bMax = b.max;
             for (int axis = 0; axis < 3; axis++)
             {
-                depth[axis] = Math.Min(a.max[axis], b.max[axis]) - Math.Max(a.min[axis], b.min[axis]);
+                depth[axis] = Math.Min(aMax[axis], bMax[axis]) - Math.Max(aMin[axis], bMin[axis]);
                 if (depth[axis] <= 0)
                     return false;
             }
@@ -192,10 +192,9 @@ namespace UnityEngine
         /// </summary>
         internal static void Step(float dt)
         {
-            List<Collider> colliders = Colliders();
-            List<Rigidbody> bodies = colliders.Select(c => c.attachedRigidbody).Where(b => b != null).Distinct().ToList();
-            Dictionary<Collider, Rigidbody> owners = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
-            foreach (Rigidbody body in bodies.Where(b => !b.isKinematic))
+            Collider[] colliders = Engine.colliders.Where(c => c.Live).ToArray();
+            Rigidbody[] owners = colliders.Select(c => c.attachedRigidbody).ToArray();
+            foreach (Rigidbody body in owners.Where(b => b != null && !b.isKinematic).Distinct())
             {
                 if (body.useGravity)
                     body.velocity += new Vector3(0, gravity * dt, 0);
@@ -207,53 +206,53 @@ namespace UnityEngine
                     body.transform.rotation = Quaternion.AngleAxis(angle, body.angularVelocity) * body.transform.rotation;
             }
 
+            Bounds[] boxes = colliders.Select(c => c.bounds).ToArray();
             List<Collision[]> entered = new List<Collision[]>();
             HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-            foreach (Rigidbody body in bodies.Where(b => !b.isKinematic))
-                foreach (Collider own in colliders.Where(c => owners[c] == body && !c.isTrigger))
+            foreach (Rigidbody body in owners.Where(b => b != null && !b.isKinematic).Distinct())
+            {
+                int[] mine = Enumerable.Range(0, colliders.Length).Where(i => owners[i] == body).ToArray();
+                foreach (int own in mine.Where(i => !colliders[i].isTrigger))
                 {
                     // The deepest overlaps first, so that a body resting across two blocks is lifted by
                     // the one it stands on before the seam can stop it.
-                    Bounds start = own.bounds;
-                    foreach (Collider other in colliders.Where(c => owners[c] != body && !c.isTrigger)
-                        .Select(c => (c, Volume(start, c.bounds))).Where(p => p.Item2 > 0).OrderByDescending(p => p.Item2).Select(p => p.Item1).ToList())
+                    Bounds start = boxes[own];
+                    foreach (int other in Enumerable.Range(0, colliders.Length).Where(i => owners[i] != body && !colliders[i].isTrigger)
+                        .Select(i => (i, Volume(start, boxes[i]))).Where(p => p.Item2 > 0).OrderByDescending(p => p.Item2).Select(p => p.Item1).ToList())
                     {
-                        Bounds a = own.bounds, b = other.bounds;
-                        if (!Overlap(a, b, out Vector3 depth))
+                        if (!Overlap(boxes[own], boxes[other], out Vector3 depth))
                             continue;
                         int axis = depth.x < depth.y ? (depth.x < depth.z ? 0 : 2) : (depth.y < depth.z ? 1 : 2);
-                        float side = a.center[axis] < b.center[axis] ? -1 : 1;
+                        float side = boxes[own].center[axis] < boxes[other].center[axis] ? -1 : 1;
                         Vector3 push = new Vector3();
                         push[axis] = side * depth[axis];
                         body.transform.position += push;
-                        Vector3 otherVelocity = owners[other] != null ? owners[other].velocity : Vector3.zero;
-                        Vector3 relative = body.velocity - otherVelocity;
+                        foreach (int i in mine)
+                            boxes[i] = colliders[i].bounds;
+                        Vector3 relative = body.velocity - (owners[other] != null ? owners[other].velocity : Vector3.zero);
                         if (body.velocity[axis] * side < 0)
                         {
                             Vector3 v = body.velocity;
                             v[axis] = 0;
                             body.velocity = v;
                         }
-                        var key = Key(own, other);
+                        var key = Key(colliders[own], colliders[other]);
                         if (touching.Add(key) && !contacts.Contains(key))
-                            entered.Add(new[] { new Collision { collider = other, relativeVelocity = relative }, new Collision { collider = own, relativeVelocity = -relative } });
+                            entered.Add(new[] { new Collision { collider = colliders[other], relativeVelocity = relative }, new Collision { collider = colliders[own], relativeVelocity = -relative } });
                     }
                 }
+            }
             contacts = touching;
+            world = colliders.Zip(boxes).ToList();
 
             Dictionary<(Collider, Collider), bool> current = new Dictionary<(Collider, Collider), bool>();
-            List<Bounds> boxes = colliders.Select(c => c.bounds).ToList();
-            for (int i = 0; i < colliders.Count; i++)
+            for (int i = 0; i < colliders.Length; i++)
             {
-                Collider a = colliders[i];
-                if (owners[a] == null)
+                if (owners[i] == null)
                     continue;
-                for (int j = 0; j < colliders.Count; j++)
-                {
-                    Collider b = colliders[j];
-                    if ((a.isTrigger || b.isTrigger) && owners[a] != owners[b] && Overlap(boxes[i], boxes[j], out _))
-                        current[Key(a, b)] = true;
-                }
+                for (int j = 0; j < colliders.Length; j++)
+                    if ((colliders[i].isTrigger || colliders[j].isTrigger) && owners[i] != owners[j] && Overlap(boxes[i], boxes[j], out _))
+                        current[Key(colliders[i], colliders[j])] = true;
             }
             foreach (var pair in current.Keys)
             {
