@@ -42,42 +42,42 @@ namespace Host
             GameObject canvasObject = new GameObject("Canvas", typeof(RectTransform));
             Canvas canvas = canvasObject.AddComponent<Canvas>();
             Transform hud = canvasObject.transform;
-            map.HPText = Label("HP", hud, "HP: 100");
-            map.coinsText = Label("Coins", hud, "Coins: 0");
-            map.messageText = Label("Message", hud, "");
+            map.HPText = MenuScenes.Label("HP", hud, "HP: 100");
+            map.coinsText = MenuScenes.Label("Coins", hud, "Coins: 0");
+            map.messageText = MenuScenes.Label("Message", hud, "");
             map.messageText.gameObject.SetActive(false);
-            map.keyIcon = Ui("KeyIcon", hud);
+            map.keyIcon = MenuScenes.Ui("KeyIcon", hud);
             map.keyIcon.AddComponent<Image>();
-            GameObject marker = Ui("ExitMarker", hud);
+            GameObject marker = MenuScenes.Ui("ExitMarker", hud);
             map.ems = marker.AddComponent<ExitMarkerScript>();
             map.ems.myImage = marker.AddComponent<Image>();
-            GameObject battery = Ui("Battery", hud);
+            GameObject battery = MenuScenes.Ui("Battery", hud);
             ((RectTransform)battery.transform).rect = new Rect(0, 0, 20, 60);
             map.battery = battery.AddComponent<Image>();
 
-            GameObject cross = Ui("CrossHair", hud);
+            GameObject cross = MenuScenes.Ui("CrossHair", hud);
             map.cross = cross.AddComponent<CrossHairScript>();
             map.cross.top = Mark("Top", cross.transform);
             map.cross.bot = Mark("Bot", cross.transform);
             map.cross.left = Mark("Left", cross.transform);
             map.cross.right = Mark("Right", cross.transform);
 
-            GameObject hitScreen = Ui("HitScreen", hud);
+            GameObject hitScreen = MenuScenes.Ui("HitScreen", hud);
             map.hurtImage = hitScreen.AddComponent<HitScreenScript>();
             map.hurtImage.image = Raw(hitScreen, new Color(1, 1, 1, 0));
             map.hurtImage.speedCoef = 2;
 
-            GameObject fadeObject = Ui("Fade", hud);
+            GameObject fadeObject = MenuScenes.Ui("Fade", hud);
             map.fade = fadeObject.AddComponent<FadeScript>();
-            map.fade.image = Raw(Ui("Image", fadeObject.transform), Color.black);
-            map.fade.eternalDark = Raw(Ui("EternalDark", fadeObject.transform), Color.black);
-            map.fade.text = Label("Text", fadeObject.transform, "");
+            map.fade.image = Raw(MenuScenes.Ui("Image", fadeObject.transform), Color.black);
+            map.fade.eternalDark = Raw(MenuScenes.Ui("EternalDark", fadeObject.transform), Color.black);
+            map.fade.text = MenuScenes.Label("Text", fadeObject.transform, "");
             map.fade.speedCoef = 0.5f;
 
             GameObject minimapCamera = new GameObject("MinimapCamera");
             minimapCamera.AddComponent<Camera>();
             map.minimap = minimapCamera.AddComponent<MinimapScript>();
-            map.minimap.image = Raw(Ui("Minimap", hud), Color.white);
+            map.minimap.image = Raw(MenuScenes.Ui("Minimap", hud), Color.white);
             map.minimap.map = map;
             map.minimap.canvas = canvas;
             map.minimap.ambients = new[] { minimapCamera.AddComponent<AudioSource>(), minimapCamera.AddComponent<AudioSource>() };
@@ -85,7 +85,7 @@ namespace Host
             map.minimap.win = minimapCamera.AddComponent<AudioSource>();
 
             PauseScript pause = canvasObject.AddComponent<PauseScript>();
-            pause.panel = Ui("Pause", hud);
+            pause.panel = MenuScenes.Ui("Pause", hud);
             pause.canvas = canvas;
             pause.crossHair = cross;
             pause.map = map;
@@ -100,23 +100,9 @@ namespace Host
             return new Color32(r, g, b, 255);
         }
 
-        static GameObject Ui(string name, Transform parent)
-        {
-            GameObject go = new GameObject(name, typeof(RectTransform));
-            go.transform.parent = parent;
-            return go;
-        }
-
-        static Text Label(string name, Transform parent, string text)
-        {
-            Text label = Ui(name, parent).AddComponent<Text>();
-            label.text = text;
-            return label;
-        }
-
         static GameObject Mark(string name, Transform parent)
         {
-            GameObject mark = Ui(name, parent);
+            GameObject mark = MenuScenes.Ui(name, parent);
             mark.AddComponent<Image>();
             return mark;
         }
@@ -130,8 +116,8 @@ namespace Host
 
         static Button Button(string name, Transform parent, string label)
         {
-            GameObject go = Ui(name, parent);
-            Label("Label", go.transform, label);
+            GameObject go = MenuScenes.Ui(name, parent);
+            MenuScenes.Label("Label", go.transform, label);
             return go.AddComponent<Button>();
         }
     }

@@ -97,14 +97,14 @@ namespace Host
             return canvas.transform;
         }
 
-        static GameObject Ui(string name, Transform parent)
+        internal static GameObject Ui(string name, Transform parent)
         {
             GameObject go = new GameObject(name, typeof(RectTransform));
             go.transform.parent = parent;
             return go;
         }
 
-        static Text Label(string name, Transform parent, string text)
+        internal static Text Label(string name, Transform parent, string text)
         {
             Text label = Ui(name, parent).AddComponent<Text>();
             label.text = text;

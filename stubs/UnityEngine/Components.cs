@@ -188,8 +188,6 @@ namespace UnityEngine
         public void SetInt(string name, int value) { SetFloat(Shader.PropertyToID(name), value); }
         public int GetInt(string name) { return (int)GetFloat(Shader.PropertyToID(name)); }
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
     }
 
     public class Texture2D : Object
