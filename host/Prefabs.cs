@@ -162,6 +162,8 @@ namespace Host
             fog.layer = PlayerLayer;
             Box(fog, Vector3.zero, new Vector3(3, 4, 3), true);
             fog.AddComponent<FogMarkerScript>();
+            // Its own body, so that it touches the player's capsule too.
+            fog.AddComponent<Rigidbody>().isKinematic = true;
 
             player.audioStep = root.AddComponent<AudioSource>();
             player.audioShot = root.AddComponent<AudioSource>();
@@ -305,7 +307,7 @@ namespace Host
             enemy.stairDetector = TriggerDetector(enemy, "StairDetector", root.transform, new Vector3(0, -0.5f, 0.7f), new Vector3(0.3f, 0.3f, 0.3f));
             enemy.playerDetector = TriggerDetector(enemy, "PlayerDetector", root.transform, new Vector3(0, 0, 2.5f), new Vector3(1, 2, 7));
             enemy.playerDetector.isSeeking = true;
-            GameObject hitter = Part("Hitter", root.transform, new Vector3(0, 0, 0.6f));
+            GameObject hitter = Part("Hitter", root.transform, new Vector3(0, 0, 0.35f));
             Box(hitter, Vector3.zero, new Vector3(0.6f, 1.5f, 0.6f), true);
             PlayerHitter playerHitter = hitter.AddComponent<PlayerHitter>();
             playerHitter.owner = enemy;

@@ -1,0 +1,254 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // Jobs 7, 11 and 12: shooting and carrying, the enemies, the hazards and moving parts, on levels made for them.
+    public class HazardTests : HostTest
+    {
+        static T[] All<T>() where T : Component
+        {
+            return Engine.Objects.Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();
+        }
+
+        [Fact]
+        public void ShotsFlyAlongTheViewWithTheCrosshairSpreadAndSparkOnWalls()
+        {
+            MapBuilderScript map = Play(0, 0, "##########", "#........#", "#........#", "#P.......#", "#P.......#", "##########");
+            Run("look 0 10", "hold Mouse0 0.9");
+            Vector3 view = map.player.cam.transform.forward;
+            BulletScript[] bullets = All<BulletScript>();
+            Assert.True(bullets.Length >= 2);
+            Assert.All(bullets, b => Assert.InRange((b.direction - view).magnitude, 0.001f, 0.14f));
+            Assert.True(map.cross.shootOffset >= 6);
+            Assert.Equal(5 + map.cross.shootOffset, map.cross.top.transform.localPosition.y);
+            Run("wait 0.5");
+            Assert.Empty(All<BulletScript>());
+            Assert.Contains(Engine.Objects, g => g.name == "Sparks(Clone)");
+        }
+
+        [Fact]
+        public void CrateLookedAtIsCarriedDroppedWhenLookingAwayAndThrownByAShot()
+        {
+            PlayerController player = Play(0, 0, "##########", "#........#", "#P.......#", "#P.c.....#", "##########").player;
+            CrateScript crate = All<CrateScript>()[0];
+            Run("look 0 -25", "press E", "wait 0.5");
+            Assert.Same(crate, player.carriedCrate);
+            Assert.False(crate.body.useGravity);
+            Assert.True(crate.transform.position.y > 1.1f);
+            Run("look 0 40");
+            Assert.Null(player.carriedCrate);
+            Assert.True(crate.body.useGravity);
+            Run("wait 1", "look 0 -40", "press E", "press Mouse0");
+            Assert.Null(player.carriedCrate);
+            Assert.True(crate.body.velocity.x > 10);
+        }
+
+        [Fact]
+        public void SkeletonHopsAStairThenPatrolsTurningAtTheWallAndTheLedge()
+        {
+            // The player is shut in above, out of the skeleton's sight.
+            Play(0, 0, "############", "#P#........#", "#P#........#", "###........#", "#..........#", "#..........#",
+                "#..Z.......#", "#..Z..######", "############");
+            BasicEnemyScript skeleton = All<BasicEnemyScript>()[0];
+            float left = 99, right = 0;
+            for (int k = 0; k < 60; k++)
+            {
+                Run("wait 0.1");
+                Assert.Equal(2.45f, skeleton.transform.position.y, 0.1f);
+                left = Mathf.Min(left, skeleton.transform.position.x);
+                right = Mathf.Max(right, skeleton.transform.position.x);
+            }
+            Assert.False(skeleton.isAngry);
+            Assert.InRange(left, 5.5f, 6.5f);
+            Assert.InRange(right, 9.3f, 10.3f);
+        }
+
+        [Fact]
+        public void SkeletonChasesThePlayerAndHitsOnlyInItsAttackWindowThrowingThePlayerAway()
+        {
+            PlayerController player = Play(0, 0, "#################", "#...............#", "#Z.............P#", "#Z.............P#", "#################").player;
+            BasicEnemyScript skeleton = All<BasicEnemyScript>()[0];
+            int hits = 0;
+            for (int k = 0; k < 200; k++)
+            {
+                float hp = player.GetHP();
+                Run("wait 0.0167");
+                if (player.GetHP() < hp)
+                {
+                    hits++;
+                    Assert.True(player.body.velocity.x > 0, "thrown toward the skeleton");
+                }
+            }
+            Assert.True(skeleton.isAngry);
+            Assert.InRange(hits, 2, 10);
+        }
+
+        [Fact]
+        public void ShooterIdlesThenTurnsAndShootsAPlayerInRange()
+        {
+            PlayerController player = Play(0, 0, "############", "#..........#", "#....P..G..#", "#....P..G..#", "############").player;
+            ShooterEnemyScript shooter = All<ShooterEnemyScript>()[0];
+            Assert.Equal(8, shooter.transform.position.x, 0.01f);
+            Assert.Equal(100, player.GetHP());
+            Run("wait 2.5");
+            Assert.Equal(270, shooter.transform.eulerAngles.y, 1f);
+            Assert.True(shooter.isAngry);
+            Assert.True(player.GetHP() <= 90);
+        }
+
+        [Fact]
+        public void ThreeShotsKillAnEnemyThatFallsAsARagdollFadesAndCounts()
+        {
+            MapBuilderScript map = Play(0, 0, "###########", "#.........#", "#P....G...#", "#P....G...#", "###########");
+            ShooterEnemyScript enemy = All<ShooterEnemyScript>()[0];
+            Material skin = enemy.GetComponentInChildren<SkinnedMeshRenderer>().material;
+            float chest = enemy.bodyParts[0].transform.position.y;
+            Run("look 0 -3", "hold Mouse0 0.5", "wait 0.5");
+            Assert.Equal(1, map.enemiesKilled);
+            Assert.False(enemy.anim.enabled);
+            Assert.False(enemy.bodyParts[0].isKinematic);
+            Assert.True(enemy.bodyParts[0].transform.position.y < chest - 0.3f);
+            Run("wait 0.3");
+            Assert.Equal(3000, skin.renderQueue);
+            Assert.True(skin.color.a < 1);
+            Run("wait 1");
+            Assert.True(enemy == null);
+        }
+
+        [Fact]
+        public void AHitFlashesTheEnemyAndLowersItsHpAndTheFlashEnds()
+        {
+            // Out of the shooter's range, so that it does not turn on the player meanwhile.
+            Play(0, 0, "##############", "#............#", "#P........G..#", "#P........G..#", "##############");
+            ShooterEnemyScript enemy = All<ShooterEnemyScript>()[0];
+            Material skin = enemy.GetComponentInChildren<SkinnedMeshRenderer>().material;
+            Run("look 0 -2", "press Mouse0", "wait 0.35");
+            Assert.Equal(2, enemy.HPleft);
+            Assert.True(skin.color.b < 1);
+            Run("wait 1");
+            Assert.Equal(2, enemy.HPleft);
+            Assert.Equal(Color.white, skin.color);
+        }
+
+        [Fact]
+        public void SawHitsOnceThenDrainsUntilThePlayerLeaves()
+        {
+            PlayerController player = Play(0, 0, "###########", "#.........#", "#P........#", "#P..S.....#", "###########").player;
+            Run("hold W 0.8");
+            Assert.InRange(player.GetHP(), 86, 90);
+            Assert.Equal(-10, player.deltaHP);
+            float hp = player.GetHP();
+            Run("wait 0.3");
+            Assert.Equal(hp - 3, player.GetHP(), 0.2f);
+            Run("hold W 0.6", "wait 0.2");
+            hp = player.GetHP();
+            Run("wait 0.3");
+            Assert.Equal(0, player.deltaHP);
+            Assert.Equal(hp, player.GetHP());
+        }
+
+        [Fact]
+        public void SpikeThrowsThePlayerBackAndHurts()
+        {
+            PlayerController player = Play(0, 0, "###########", "#.........#", "#P...^....#", "#P...^....#", "###########").player;
+            Run("hold W 1");
+            Assert.Equal(80, player.GetHP());
+            Assert.True(player.body.velocity.x < 0);
+        }
+
+        [Fact]
+        public void PipeLiftsAPlayerInItsColumnAndKillsOneWalkingInWhileItRetracts()
+        {
+            PlayerController player = Play(0, 0, "#########", "#.......#", "#.......#", "#.......#", "#...P...#", "#...P...#",
+                "#...|...#", "#...|...#", "#########").player;
+            Assert.True(player.transform.position.y > 2.5f);
+            Assert.Equal(100, player.GetHP());
+            // Walking in and out meets the pipe at every point of its cycle.
+            Run("hold S 0.8");
+            for (int k = 0; k < 10 && player.GetHP() != PlayerController.DEAD; k++)
+                Run("hold W 0.35", "hold S 0.35");
+            Assert.Contains("I died from kolotushka", output.ToString());
+        }
+
+        [Fact]
+        public void GroupedSpikesAndSawsMoveInTurn()
+        {
+            Play(0, 0, "############", "#..........#", "#..........#", "#P..^^^.SSS#", "#P..^^^....#", "############");
+            foreach (MovementScript[] group in new MovementScript[][] { All<SpikeMovementScript>(), All<SawMovementScript>() })
+            {
+                float[] low = { 9, 9, 9 }, high = { -9, -9, -9 };
+                bool apart = false;
+                for (int k = 0; k < 45; k++)
+                {
+                    Run("wait 0.1");
+                    float[] y = group.Select(m => m.transform.position.y).ToArray();
+                    low = low.Zip(y, Mathf.Min).ToArray();
+                    high = high.Zip(y, Mathf.Max).ToArray();
+                    apart |= y.Max() - y.Min() > 0.3f;
+                }
+                Assert.All(high.Zip(low, (h, l) => h - l), travel => Assert.True(travel > 0.4f));
+                Assert.True(apart);
+            }
+        }
+
+        [Fact]
+        public void MovingBlocksSlideAwayWhileThePlayerIsNearAndBackWhenItLeaves()
+        {
+            Play(0, 0, "##############", "#............#", "#............#", "#P...........#", "#P...........#", "#######===####", "##############");
+            GameObject[] blocks = Engine.Objects.Where(g => g.name == "MovingBlock(Clone)").ToArray();
+            Run("hold W 1", "wait 0.6");
+            Assert.All(blocks, b => Assert.True(b.transform.position.z > 1));
+            Run("hold S 1.5", "wait 0.6");
+            Assert.All(blocks, b => Assert.Equal(0, b.transform.position.z));
+        }
+
+        [Fact]
+        public void ShiftBlockCarriesThePlayerAndReboundsAtWalls()
+        {
+            PlayerController player = Play(0, 0, "##########", "#........#", "#..P.....#", "#..P.....#", "#..>>....#", "#........#", "##########").player;
+            ShiftBlockScript block = All<ShiftBlockScript>()[0];
+            float offset = player.transform.position.x - block.transform.position.x, left = 99, right = 0;
+            for (int k = 0; k < 50; k++)
+            {
+                Run("wait 0.1");
+                Assert.Same(block.gameObject, player.velocityAdjuster);
+                Assert.Equal(offset, player.transform.position.x - block.transform.position.x, 0.3f);
+                left = Mathf.Min(left, block.transform.position.x);
+                right = Mathf.Max(right, block.transform.position.x);
+            }
+            Assert.True(left < 2 && right > 6.5f);
+        }
+
+        [Fact]
+        public void ShiftBlockSquishesThePlayerOnlyAgainstAWall()
+        {
+            PlayerController player = Play(0, 0, "##############", "#............#", "#............#", "#..........P.#", "#.>>.......P.#", "##############").player;
+            Assert.Equal(100, player.GetHP());
+            Assert.Contains("I died from squished by block", Run("hold W 1"));
+        }
+
+        [Fact]
+        public void CrateBreaksAfterTenHits()
+        {
+            Play(0, 0, "######", "#....#", "#P...#", "#P..c#", "######");
+            CrateScript crate = All<CrateScript>()[0];
+            Run("look 0 -18", "hold Mouse0 1");
+            Assert.True(crate.GetComponent<Collider>().enabled);
+            Run("hold Mouse0 1.6");
+            Assert.False(crate.GetComponent<Collider>().enabled);
+            Assert.All(crate.parts, part => Assert.True(part.activeSelf));
+            Run("wait 5");
+            Assert.True(crate == null);
+        }
+
+        [Fact]
+        public void ShotTntExplodesAndKillsThePlayerAndAnEnemyNearby()
+        {
+            MapBuilderScript map = Play(0, 0, "########", "#......#", "#P...#Z#", "#P..x#Z#", "########");
+            Assert.Contains("I died from exlopsion", Run("look 0 -18", "hold Mouse0 0.1", "wait 0.5"));
+            Assert.Equal(1, map.enemiesKilled);
+        }
+    }
+}
