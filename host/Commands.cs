@@ -16,7 +16,7 @@ namespace Host
             switch (parts[0])
             {
                 case "wait":
-                    Run(Number(parts[1]));
+                    Engine.Run(Number(parts[1]));
                     break;
                 case "hold":
                     Hold(parts[1], Number(parts[2]));
@@ -53,15 +53,6 @@ namespace Host
             return float.Parse(text, CultureInfo.InvariantCulture);
         }
 
-        static void Run(float seconds)
-        {
-            int frames = (int)Math.Round(seconds / Engine.FrameTime);
-            for (int i = 0; i < frames; i++)
-            {
-                Engine.Frame();
-            }
-        }
-
         static void Hold(string keys, float seconds)
         {
             string[] names = keys.Split('+');
@@ -69,7 +60,7 @@ namespace Host
             {
                 Input.held.Add((KeyCode)Enum.Parse(typeof(KeyCode), name));
             }
-            Run(seconds);
+            Engine.Run(seconds);
             foreach (string name in names)
             {
                 Input.held.Remove((KeyCode)Enum.Parse(typeof(KeyCode), name));
