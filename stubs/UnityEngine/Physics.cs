@@ -93,7 +93,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
 
         public Transform transform
@@ -163,7 +162,7 @@ namespace UnityEngine
                     miss = near > far;
                 }
                 if (!miss && near < hitInfo.distance)
-                    hitInfo = new RaycastHit { collider = collider, distance = near, point = origin + dir * near };
+                    hitInfo = new RaycastHit { collider = collider, distance = near };
             }
             return hitInfo.collider != null;
         }
