@@ -254,25 +254,30 @@ namespace Host
         }
 
         // Rests in the floor under its column and rises by its size; the kinematic body makes its
-        // sections' collisions reach PipeMovementScript.
+        // sections' collisions reach PipeMovementScript. The end section fills its cell and the one
+        // below, and the mid section the cell under those, where the mid copies' stack (one cell
+        // below the end, then down by their index) goes on without a gap. The mid section's pivot
+        // sits a tenth below its box, so that when raised it stays under the height where
+        // PipeMovementScript turns its collider off.
         static GameObject Pipe()
         {
             GameObject pipe = new GameObject("Pipe");
             pipe.AddComponent<Rigidbody>().isKinematic = true;
             PipeMovementScript script = pipe.AddComponent<PipeMovementScript>();
-            script.pipeEndSection = PipeSection("PipeEnd", pipe.transform, -0.5f);
-            script.pipeMidSection = PipeSection("PipeMid", pipe.transform, -1.5f);
+            script.pipeEndSection = PipeSection("PipeEnd", pipe.transform, -0.5f, 0, 2);
+            script.pipeMidSection = PipeSection("PipeMid", pipe.transform, -2.6f, 0.1f, 1);
             script.sound = pipe.AddComponent<AudioSource>();
             script.partSys = Part("Particles", pipe.transform, Vector3.zero).AddComponent<ParticleSystem>();
             return Engine.MakePrefab(pipe);
         }
 
-        // Its +z runs down the column, where the mid sections' copies are stacked.
-        static GameObject PipeSection(string name, Transform parent, float y)
+        // Its +z runs down the column, where the mid sections' copies are stacked; its box starts
+        // above the pivot by raise and goes down cells.
+        static GameObject PipeSection(string name, Transform parent, float y, float raise, int cells)
         {
             GameObject section = Part(name, parent, new Vector3(0, y, 0));
             section.transform.localRotation = Quaternion.Euler(90, 0, 0);
-            Box(section, Vector3.zero, new Vector3(0.8f, 0.8f, 1), false);
+            Box(section, new Vector3(0, 0, (cells - 1) / 2f - raise), new Vector3(0.8f, 0.8f, cells), false);
             Shape(section);
             return section;
         }

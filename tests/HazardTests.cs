@@ -159,25 +159,36 @@ namespace Tests
         }
 
         [Fact]
-        public void PipeLiftsAPlayerInItsColumnAndKillsOneWalkingInWhileItRetracts()
+        public void PipeLiftsAPlayerInItsColumnBlocksOneWalkingInAndKillsItWhileItRetracts()
         {
             PlayerController player = Play(0, 0, "#########", "#.......#", "#.......#", "#.......#", "#...P...#", "#...P...#",
-                "#...|...#", "#...|...#", "#########").player;
-            Assert.True(player.transform.position.y > 2.5f);
+                "#...|...#", "#...|...#", "#...|...#", "#########").player;
+            Assert.True(player.transform.position.y > 3.5f);
             Assert.Equal(100, player.GetHP());
-            // Walking in and out meets the pipe at every point of its cycle.
             Run("hold S 0.8");
-            for (int k = 0; k < 10 && player.GetHP() != PlayerController.DEAD; k++)
-                Run("hold W 0.35", "hold S 0.35");
+            for (int k = 0; k < 30 && player.GetHP() != PlayerController.DEAD; k++)
+            {
+                Run("hold W 0.1");
+                Assert.True(player.transform.position.x < 3.5f, "stopped at the column's side");
+            }
             Assert.Contains("I died from kolotushka", output.ToString());
         }
 
         [Fact]
-        public void GroupedSpikesAndSawsMoveInTurn()
+        public void GroupedSpikesAndSawsMoveInTurnAlsoAfterADeathAndRebuild()
         {
-            Play(0, 0, "############", "#..........#", "#..........#", "#P..^^^.SSS#", "#P..^^^....#", "############");
+            MapBuilderScript map = Play(0, 0, "############", "#..........#", "#..........#", "#P..^^^.SSS#", "#P..^^^....#", "############");
+            MoveInTurn();
+            map.player.Die("test");
+            Run("wait 6");
+            MoveInTurn();
+        }
+
+        void MoveInTurn()
+        {
             foreach (MovementScript[] group in new MovementScript[][] { All<SpikeMovementScript>(), All<SawMovementScript>() })
             {
+                Assert.Equal(3, group.Length);
                 float[] low = { 9, 9, 9 }, high = { -9, -9, -9 };
                 bool apart = false;
                 for (int k = 0; k < 45; k++)

@@ -39,6 +39,7 @@ namespace Tests
         {
             Run("click SaveSlot1");
             MainLoaderScript loader = Find<MainLoaderScript>("Loader");
+            SteamManager.Initialized = true;
 
             loader.FinishedLevel(0, true);
             loader.FinishedLevel(0, false);

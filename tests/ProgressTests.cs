@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Steamworks;
@@ -14,6 +13,12 @@ namespace Tests
     {
         // The player walks right over the only two coin spots and the key into the exit.
         static readonly string[] corridor = { "########", "#P..KnE#", "#P..nnE#", "########" };
+
+        // Grants reach Steam as with a running client.
+        public ProgressTests()
+        {
+            SteamManager.Initialized = true;
+        }
 
         static int Count(string text, string part)
         {
@@ -220,40 +225,17 @@ namespace Tests
             Assert.Equal(mapLayer, map.player.capsule.gameObject.layer);
         }
 
-        // A log that fails on its first line.
-        class FailingLog : StringWriter
-        {
-            readonly TextWriter next;
-            bool failed;
-
-            public FailingLog(TextWriter next)
-            {
-                this.next = next;
-            }
-
-            public override void WriteLine(string value)
-            {
-                if (!failed)
-                {
-                    failed = true;
-                    throw new IOException("log failed");
-                }
-                next.WriteLine(value);
-            }
-        }
-
         [Fact]
-        public void AGrantReachesSteamAndAFailureIsLogged()
+        public void AGrantReachesSteamAndWithoutAClientItsFailureIsLogged()
         {
             AchievementScript achievements = Find<AchievementScript>("Loader");
             achievements.AchievementGet(AchievementType.WriteReview);
             Assert.True(Granted("WriteReview"));
-            Assert.Contains("You got achievement WriteReview", output.ToString());
 
-            Console.SetOut(new FailingLog(output));
+            SteamManager.Initialized = false;
             achievements.AchievementGet(AchievementType.SevenDaysInARow);
             Assert.False(Granted("SevenDaysInARow"));
-            Assert.Contains("Something went wrong System.IO.IOException: log failed", output.ToString());
+            Assert.Matches("You got achievement SevenDaysInARow\\r?\\nSomething went wrong System.InvalidOperationException", output.ToString());
         }
     }
 }

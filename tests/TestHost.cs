@@ -83,6 +83,7 @@ namespace Tests
         public void Dispose()
         {
             Console.SetOut(console);
+            SteamManager.Initialized = false;
             Engine.Reset();
             Directory.Delete(saves, true);
         }

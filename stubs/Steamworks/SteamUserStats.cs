@@ -1,5 +1,8 @@
-// Stand-in for Steam's user stats: Steam is a platform service that is not here, so achievements
-// are only recorded, and StoreStats keeps the recorded ones in storedAchievements for the tests.
+// Stand-in for Steam's user stats: Steam is a platform service that is not here. Without a Steam
+// client (SteamManager.Initialized false) both calls throw, as the Steam API does; once a test has
+// set Initialized, achievements are recorded, and StoreStats keeps the recorded ones in
+// storedAchievements for the tests.
+using System;
 using System.Collections.Generic;
 
 namespace Steamworks
@@ -10,14 +13,24 @@ namespace Steamworks
 
         static readonly HashSet<string> recordedAchievements = new HashSet<string>();
 
+        static void RequireClient()
+        {
+            if (!SteamManager.Initialized)
+            {
+                throw new InvalidOperationException("Steamworks is not initialized.");
+            }
+        }
+
         public static bool SetAchievement(string name)
         {
+            RequireClient();
             recordedAchievements.Add(name);
             return true;
         }
 
         public static bool StoreStats()
         {
+            RequireClient();
             foreach (string name in recordedAchievements)
             {
                 if (!storedAchievements.Contains(name))
