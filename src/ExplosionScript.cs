@@ -31,9 +31,9 @@ public class ExplosionScript : MonoBehaviour
         }
         else if(collider.gameObject.name.Contains("Crate"))
         {
-            // Lowers HP a long way below zero, but this does not call GetHit, so the crate only
-            // breaks on its next hit.
+            // Lowers HP a long way below zero, so the hit breaks the crate.
             collider.gameObject.GetComponent<CrateScript>().HP -= 1488;
+            collider.gameObject.GetComponent<CrateScript>().GetHit();
         }
     }
 }

@@ -398,7 +398,7 @@ public class MapBuilderScript : MonoBehaviour {
 	      	cloneContainer.name = "MovBlockContainer" + i + "_" + j;
 			cloneContainer.AddComponent<MovingBlockScript>();
 			cloneContainer.GetComponent<MovingBlockScript>().vol = levels.mls.volume;
-			cloneContainer.GetComponent<MovingBlockScript>().FillMovableBlock(clone, false);
+			cloneContainer.GetComponent<MovingBlockScript>().FillMovableBlock(clone, i == source.width - 1 || source.GetPixel(i + 1, j) != colors[Array.IndexOf(prefabs, whichBlock)]);
 			containers.Add(cloneContainer);
 	    } else {
 			FillMovBlockOnLeft(clone, i - 1, j, i == source.width - 1 || source.GetPixel(i + 1, j) != colors[Array.IndexOf(prefabs, whichBlock)]);
@@ -537,7 +537,7 @@ public class MapBuilderScript : MonoBehaviour {
 				containers.Add(cloneContainer);
 			} else {
 				FillSpikeOnLeft(spikeClone, i - 1, j, (i == source.width - 1 || source.GetPixel(i + 1, j) != colors[Array.IndexOf(prefabs, whichBlock)])
-					&& (j == source.height - 1 || source.GetPixel(i + 1, j + 1) != colors[Array.IndexOf(prefabs, whichBlock)]));
+					|| (j == source.height - 1 || source.GetPixel(i + 1, j + 1) != colors[Array.IndexOf(prefabs, whichBlock)]));
 		   }
 		} else {
 			spikeClone.GetComponent<MovementScript>().independent = true;
@@ -547,7 +547,7 @@ public class MapBuilderScript : MonoBehaviour {
 
 	void FillSpikeOnLeft(GameObject block, int i, int j, bool isLast) {
 		if ((i == 0 || source.GetPixel(i - 1, j) != colors[Array.IndexOf(prefabs, whichBlock)])
-		   && (j == source.height - 1 || source.GetPixel(i - 1, j + 1) != colors[Array.IndexOf(prefabs, whichBlock)])) {
+		   || (j == source.height - 1 || source.GetPixel(i - 1, j + 1) != colors[Array.IndexOf(prefabs, whichBlock)])) {
 			GameObject cloneContainer = GameObject.Find("SpikeContainer" + i + "_" + j);
 			cloneContainer.GetComponent<CollectiveMovementScript>().FillMovableObject(block.GetComponent<MovementScript>(), isLast); 
 		} else {
@@ -691,12 +691,12 @@ public class MapBuilderScript : MonoBehaviour {
 
 		rWall.transform.Rotate(new Vector3(0, halfRotation, 0));
 
-		// The extent of the side walls is worked out from integer halves. Odd widths add another
-		// half block, and the vertical offset also tests width, not height.
+		// The extent of the side walls is worked out from integer halves. Odd widths and heights add
+		// another half block.
 		lWall.transform.Translate(new Vector3(source.width / 2 + 0.5f + (source.width % 2 == 1 ? 0.5f : 0),
-			-source.height / 2 - 0.5f - (source.width % 2 == 1 ? 0.5f : 0)));
+			-source.height / 2 - 0.5f - (source.height % 2 == 1 ? 0.5f : 0)));
 		rWall.transform.Translate(new Vector3(0 - source.width / 2 - 0.5f - (source.width % 2 == 1 ? 0.5f : 0),
-			-source.height / 2 - 0.5f - (source.width % 2 == 1 ? 0.5f : 0)));
+			-source.height / 2 - 0.5f - (source.height % 2 == 1 ? 0.5f : 0)));
 
 		lWall.transform.localScale = new Vector3(source.width * 100, source.height * 100, 1);
 		rWall.transform.localScale = new Vector3(source.width * 100, source.height * 100, 1);
@@ -726,8 +726,8 @@ public class MapBuilderScript : MonoBehaviour {
 		GameObject lWall2 = InstantiateABlock(source.width - halfBlock, 0, 0, prefabs[0]);
 		GameObject rWall2 = InstantiateABlock(-halfBlock, 0, 0, prefabs[0]);
 
-		lWall2.transform.Translate(new Vector3(source.width, -source.height / 2 - 0.5f - (source.width % 2 == 1 ? 0.5f : 0)));
-		rWall2.transform.Translate(new Vector3(source.width, -source.height / 2 - 0.5f - (source.width % 2 == 1 ? 0.5f : 0)));
+		lWall2.transform.Translate(new Vector3(source.width, -source.height / 2 - 0.5f - (source.height % 2 == 1 ? 0.5f : 0)));
+		rWall2.transform.Translate(new Vector3(source.width, -source.height / 2 - 0.5f - (source.height % 2 == 1 ? 0.5f : 0)));
 
 		lWall2.transform.localScale = new Vector3(100, source.height * 100, 1);
 		rWall2.transform.localScale = new Vector3(100, source.height * 100, 1);
@@ -828,6 +828,7 @@ public class MapBuilderScript : MonoBehaviour {
 			yield return StartCoroutine(fade.FadeIn("Level Finished",  true));
 
 			timesYouWonInARow++;
+			timesYouDied = 0;
 			if (timesYouWonInARow == 5) {
 				levels.gameObject.GetComponent<AchievementScript>().AchievementGet(AchievementType.NoDeath5Lvl);
 			}

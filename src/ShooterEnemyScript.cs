@@ -141,7 +141,7 @@ public class ShooterEnemyScript : EnemyScript {
 			state = EnemyState.Shooting;
 		}
 		if (!isAngry) {
-			StartCoroutine(Idle(transform.eulerAngles.y == -90));
+			StartCoroutine(Idle(transform.forward.x > 0));
 		}
 	}
 }

@@ -86,7 +86,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ShooterIdlesThenTurnsAndShootsAPlayerInRange()
+        public void ShooterIdlesThenTurnsAndShootsAPlayerInRangeAndWalksTheWayItFacesWhenItLosesThem()
         {
             PlayerController player = Play(0, 0, "############", "#..........#", "#....P..G..#", "#....P..G..#", "############").player;
             ShooterEnemyScript shooter = All<ShooterEnemyScript>()[0];
@@ -96,6 +96,19 @@ namespace Tests
             Assert.Equal(270, shooter.transform.eulerAngles.y, 1f);
             Assert.True(shooter.isAngry);
             Assert.True(player.GetHP() <= 90);
+
+            // One that loses the player while facing right (its shots throw the player out of its
+            // range) idles, turns and walks left.
+            Restart();
+            player = Play(0, 0, "################", "#..............#", "#...G.P........#", "#...G.P........#", "################").player;
+            shooter = All<ShooterEnemyScript>()[0];
+            Assert.True(player.GetHP() < 100);
+            Assert.False(shooter.isAngry);
+            Run("wait 6");
+            Assert.Equal(270, shooter.transform.eulerAngles.y, 1f);
+            float x = shooter.transform.position.x;
+            Run("wait 0.5");
+            Assert.True(shooter.transform.position.x < x - 0.2f);
         }
 
         [Fact]
@@ -175,33 +188,51 @@ namespace Tests
         }
 
         [Fact]
-        public void GroupedSpikesAndSawsMoveInTurnAlsoAfterADeathAndRebuild()
+        public void GroupedSpikesAndSawsMoveInTurnAlsoAfterADeathAndOnSteppedFloors()
         {
             MapBuilderScript map = Play(0, 0, "############", "#..........#", "#..........#", "#P..^^^.SSS#", "#P..^^^....#", "############");
-            MoveInTurn();
-            map.player.Die("test");
-            Run("wait 6");
-            MoveInTurn();
+            for (int life = 0; life < 2; life++)
+            {
+                if (life == 1)
+                {
+                    map.player.Die("test");
+                    Run("wait 6");
+                }
+                Assert.Equal(3, All<SpikeMovementScript>().Length);
+                Move(All<SpikeMovementScript>(), true);
+                Move(All<SawMovementScript>(), true);
+            }
+
+            // Spike columns that step up or down build whole levels, and each spike moves.
+            foreach (string[] rows in new[]
+            {
+                new[] { "##########", "#........#", "#........#", "#P.......#", "#P..^....#", "#...^^^..#", "#####^^###", "##########" },
+                new[] { "############", "#..........#", "#..........#", "#P.........#", "#P..^^.....#", "#...^^^^...#", "######^^####", "############" },
+                new[] { "############", "#..........#", "#..........#", "#P.........#", "#P....^^...#", "#...^^^^...#", "#...^^######", "############" }
+            })
+            {
+                Restart();
+                map = Play(0, 0, rows);
+                Assert.Equal(rows[0].Length - 0.5f, map.rightWall.transform.position.x);
+                Move(All<SpikeMovementScript>(), false);
+            }
         }
 
-        void MoveInTurn()
+        // Over 4.5 s each part travels, and parts that move in turn are apart at some moment.
+        void Move(MovementScript[] parts, bool inTurn)
         {
-            foreach (MovementScript[] group in new MovementScript[][] { All<SpikeMovementScript>(), All<SawMovementScript>() })
+            float[] low = parts.Select(m => 9f).ToArray(), high = parts.Select(m => -9f).ToArray();
+            bool apart = false;
+            for (int k = 0; k < 45; k++)
             {
-                Assert.Equal(3, group.Length);
-                float[] low = { 9, 9, 9 }, high = { -9, -9, -9 };
-                bool apart = false;
-                for (int k = 0; k < 45; k++)
-                {
-                    Run("wait 0.1");
-                    float[] y = group.Select(m => m.transform.position.y).ToArray();
-                    low = low.Zip(y, Mathf.Min).ToArray();
-                    high = high.Zip(y, Mathf.Max).ToArray();
-                    apart |= y.Max() - y.Min() > 0.3f;
-                }
-                Assert.All(high.Zip(low, (h, l) => h - l), travel => Assert.True(travel > 0.4f));
-                Assert.True(apart);
+                Run("wait 0.1");
+                float[] y = parts.Select(m => m.transform.position.y).ToArray();
+                low = low.Zip(y, Mathf.Min).ToArray();
+                high = high.Zip(y, Mathf.Max).ToArray();
+                apart |= y.Max() - y.Min() > 0.3f;
             }
+            Assert.All(high.Zip(low, (h, l) => h - l), travel => Assert.True(travel > 0.4f));
+            Assert.True(apart || !inTurn);
         }
 
         [Fact]
@@ -213,6 +244,12 @@ namespace Tests
             Assert.All(blocks, b => Assert.True(b.transform.position.z > 1));
             Run("hold S 1.5", "wait 0.6");
             Assert.All(blocks, b => Assert.Equal(0, b.transform.position.z));
+
+            // A block alone in its row, by the player.
+            Restart();
+            Play(0, 0, "#######", "#.....#", "#P....#", "#P....#", "###=###", "#######");
+            Run("wait 0.6");
+            Assert.True(GameObject.Find("MovingBlock(Clone)").transform.position.z > 1);
         }
 
         [Fact]
@@ -255,11 +292,13 @@ namespace Tests
         }
 
         [Fact]
-        public void ShotTntExplodesAndKillsThePlayerAndAnEnemyNearby()
+        public void ShotTntExplodesAndKillsThePlayerAndAnEnemyAndBreaksACrateNearby()
         {
-            MapBuilderScript map = Play(0, 0, "########", "#......#", "#P...#Z#", "#P..x#Z#", "########");
+            MapBuilderScript map = Play(0, 0, "#########", "#.......#", "#P....#Z#", "#P..xc#Z#", "#########");
+            CrateScript crate = All<CrateScript>().Single(c => c.type == CrateType.Normal);
             Assert.Contains("I died from exlopsion", Run("look 0 -18", "hold Mouse0 0.1", "wait 0.5"));
             Assert.Equal(1, map.enemiesKilled);
+            Assert.False(crate.GetComponent<Collider>().enabled);
         }
     }
 }

@@ -132,11 +132,26 @@ namespace Tests
         }
 
         [Fact]
-        public void RespawnTakesTheKeyAndTheTwentyFifthDeathGrantsItsAchievement()
+        public void RespawnTakesTheKeyAndTheTwentyFifthDeathOnOneLevelGrantsItsAchievement()
         {
             MapBuilderScript map = Play(2, 0, corridor);
+            map.fade.speedCoef = 1;
+            map.respawnTime = 0;
             Run("hold W 0.8");
             Assert.True(map.player.hasKey);
+            map.player.Die("test");
+            Run("wait 4.5");
+            Assert.False(map.player.hasKey);
+            Assert.NotNull(GameObject.Find("Key(Clone)"));
+            string screen = Run("screen");
+            Assert.DoesNotContain("KeyIcon", screen);
+            Assert.Contains("HP: 100", screen);
+            Assert.Equal(0, map.currentLevel);
+            Assert.Equal(LevelState.Open, Find<MainLoaderScript>("Loader").levelStates[0]);
+
+            // One death on level 1 and 24 on level 2 are not 25 on one level.
+            Run("hold W 2", "wait 7");
+            Assert.Equal(1, map.currentLevel);
             map.fade.speedCoef = 60;
             map.respawnTime = -59;
             for (int death = 1; death <= 25; death++)
@@ -146,14 +161,6 @@ namespace Tests
                 Run("wait 0.2");
             }
             Assert.True(Granted("Die25TimesIn1Level"));
-
-            Assert.False(map.player.hasKey);
-            Assert.NotNull(GameObject.Find("Key(Clone)"));
-            string screen = Run("screen");
-            Assert.DoesNotContain("KeyIcon", screen);
-            Assert.Contains("HP: 100", screen);
-            Assert.Equal(0, map.currentLevel);
-            Assert.Equal(LevelState.Open, Find<MainLoaderScript>("Loader").levelStates[0]);
         }
 
         [Fact]
