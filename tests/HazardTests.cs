@@ -198,8 +198,9 @@ namespace Tests
                     map.player.Die("test");
                     Run("wait 6");
                 }
-                Assert.Equal(3, All<SpikeMovementScript>().Length);
-                Move(All<SpikeMovementScript>(), true);
+                SpikeMovementScript[] spikes = All<SpikeMovementScript>();
+                Assert.Equal(3, spikes.Length);
+                Move(spikes, true);
                 Move(All<SawMovementScript>(), true);
             }
 

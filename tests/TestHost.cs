@@ -83,7 +83,6 @@ namespace Tests
         public void Dispose()
         {
             Console.SetOut(console);
-            SteamManager.Initialized = false;
             Engine.Reset();
             Directory.Delete(saves, true);
         }
