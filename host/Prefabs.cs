@@ -132,7 +132,9 @@ namespace Host
             PlayerController player = root.AddComponent<PlayerController>();
             player.body = root.AddComponent<Rigidbody>();
             player.capsule = Capsule("Capsule", root.transform, Vector3.zero, 1.9f);
-            player.sitCapsule = Capsule("SitCapsule", root.transform, new Vector3(0, -0.5f, 0), 0.9f);
+            // The crouching capsule fills the lower cell and, like the standing one, holds the centre that the
+            // ground rays start from, so they do not meet it.
+            player.sitCapsule = Capsule("SitCapsule", root.transform, new Vector3(0, -0.455f, 0), 0.99f);
             player.sitCapsule.gameObject.SetActive(false);
 
             GameObject cam = Part("Camera", root.transform, new Vector3(0, 1, 0));

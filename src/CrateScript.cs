@@ -99,7 +99,11 @@ public class CrateScript : MonoBehaviour
     void Break(bool isExploding)
     {
         // Hides the crate and disables its collider at once, but keeps the object alive 5 seconds
-        // so sounds, particles and coroutines can finish.
+        // so sounds, particles and coroutines can finish. A carried crate is let go first.
+        if (isBeingCarried)
+        {
+            StopCarry();
+        }
         GetComponent<Collider>().enabled = false;
         GetComponent<MeshRenderer>().enabled = false;
         // Expects systems to hold at least one entry, and three for TNT.

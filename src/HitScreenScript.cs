@@ -34,14 +34,14 @@ public class HitScreenScript : MonoBehaviour
         hit=StartCoroutine(SingleHit(power));
     }
     /// <summary>
-    /// Stops a running hit flash so it cannot fade the screen back while the death fade rises to
+    /// Stops every running hit flash so none can fade the screen back while the death fade rises to
     /// opaque.
     /// </summary>
     public IEnumerator Die()
     {
         try
         {
-            StopCoroutine(hit);
+            StopAllCoroutines();
         }
         catch (System.NullReferenceException e)
         {

@@ -301,10 +301,9 @@ public class MapBuilderScript : MonoBehaviour {
 					//blocks, that would be completely blocked by 4 others.
 		GameObject container = InstantiateABlock(0, 0, 0, whichBlock.GetComponent<SmartBlockScript>().ChooseBlock(isLeftTheSame, isRightTheSame, isDownTheSame, isUpTheSame));
 		// A block is a pickup spot only when the two pixels at j+1 and j+2 are colors[0]. The
-		// check on j != height-1 comes after the GetPixel calls, so it doesn't stop them from
-		// reading past the edge.
-		if (!isDownTheSame && source.GetPixel(i, j + 1) == colors[0] 
-          && source.GetPixel(i, j + 2) == colors[0] && j != source.height - 1) {
+		// check on j < height-2 comes before the GetPixel calls, so they don't read past the edge.
+		if (!isDownTheSame && j < source.height - 2 && source.GetPixel(i, j + 1) == colors[0] 
+          && source.GetPixel(i, j + 2) == colors[0]) {
 			potentialCoinHolders.Add(container);
 		}
 
@@ -468,9 +467,8 @@ public class MapBuilderScript : MonoBehaviour {
 
 	int FindPipeSize() {
 		int counter = 1;
-		// The loop stops one row short of the last row, so a run that reaches the bottom edge is
-		// counted one cell short.
-		while (j + counter < source.height - 1 && source.GetPixel(i, j + counter) == colors[Array.IndexOf(prefabs, whichBlock)]) {
+		// The loop stops at the last row, so a run that reaches the edge is counted whole.
+		while (j + counter < source.height && source.GetPixel(i, j + counter) == colors[Array.IndexOf(prefabs, whichBlock)]) {
 			counter++;
 		}
 		return counter;
@@ -594,9 +592,9 @@ public class MapBuilderScript : MonoBehaviour {
 	void CreatePlayer(int i, int j, GameObject whichBlock) {
 		CreateWalls(i, j, prefabs[0], false);
 		// Only the upper pixel of a vertical pair spawns the object, one block lower, so a player,
-		// exit or enemy is two cells tall. The check on j > height-1 never stops the read at j-1
-		// when j is 0.
-		if (j > source.height - 1 || source.GetPixel(i, j - 1) != colors[Array.IndexOf(prefabs, whichBlock)])
+		// exit or enemy is two cells tall. The check on j == 0 keeps the read at j-1 inside the
+		// image.
+		if (j == 0 || source.GetPixel(i, j - 1) != colors[Array.IndexOf(prefabs, whichBlock)])
 			return;
 
 		GameObject clone = InstantiateABlock(0, -1, 0, whichBlock);
@@ -878,6 +876,7 @@ public class MapBuilderScript : MonoBehaviour {
 		foreach (GameObject container in containers) {
 			Destroy(container);
 		}
+		containers.Clear();
 		// Destroy takes effect at the end of the frame. The rebuild waits for that, so the
 		// Find-by-name lookups don't hit old containers with the same names.
 		yield return new WaitForEndOfFrame();

@@ -581,7 +581,7 @@ public class PlayerController : MonoBehaviour {
 	//Gibt den Boden aus auf dem der Spieler ist
 	GameObject GetFloor() {
 		RaycastHit hit;
-		bool x =  Physics.Raycast(transform.position, -Vector3.up, out hit, distToGround + 0.01f);
+		bool x =  Physics.Raycast(transform.position, -Vector3.up, out hit, distToGround + 0.01f, ~(1 << 14)); //nicht Spieler
 
 		// Call this only after IsGrounded succeeded. On a miss, hit.collider is null.
 		return hit.collider.gameObject;

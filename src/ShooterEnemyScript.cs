@@ -29,7 +29,7 @@ public class ShooterEnemyScript : EnemyScript {
 		if (transform.eulerAngles.y == 90 && state == EnemyState.MovingLeft) {
 			state = EnemyState.MovingRight;
 		}
-		if (transform.eulerAngles.y == -90 && state == EnemyState.MovingRight) {
+		if (transform.eulerAngles.y == 270 && state == EnemyState.MovingRight) {
 			state = EnemyState.MovingLeft;
 		}
 		// A wall ahead or missing floor ahead starts idle-then-turn, unless already turning,

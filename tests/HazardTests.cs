@@ -271,11 +271,15 @@ namespace Tests
         }
 
         [Fact]
-        public void ShiftBlockSquishesThePlayerOnlyAgainstAWall()
+        public void ShiftBlockSquishesThePlayerAgainstAWallAndCrouchingUnderALedge()
         {
             PlayerController player = Play(0, 0, "##############", "#............#", "#............#", "#..........P.#", "#.>>.......P.#", "##############").player;
             Assert.Equal(100, player.GetHP());
             Assert.Contains("I died from squished by block", Run("hold W 1"));
+            // Crouching, carried back under a ledge in the upper cell.
+            Restart();
+            Play(0, 0, "##############", "#............#", "#............#", "###.P........#", "#...P........#", "#...>>.......#", "#............#", "##############");
+            Assert.Contains("I died from squished by block", Run("hold LeftControl 4"));
         }
 
         [Fact]

@@ -30,20 +30,22 @@ namespace Tests
         }
 
         [Fact]
-        public void FocusPullerMovesTheFocusTowardItsTarget()
+        public void FocusPullerMovesTheFocusTowardItsTargetPlusTheOffset()
         {
             GameObject target = new GameObject("Target");
             target.transform.position = new Vector3(0, 0, 10);
             GameObject camera = new GameObject("Camera");
             PostProcessingController controller = camera.AddComponent<PostProcessingController>();
-            camera.AddComponent<FocusPuller>().target = target.transform;
+            FocusPuller puller = camera.AddComponent<FocusPuller>();
+            puller.target = target.transform;
+            puller.offset = 2;
 
             Engine.Run(0.5f);
             float halfway = controller.depthOfField.focusDistance;
             Engine.Run(3);
 
-            Assert.InRange(halfway, 1, 9.9f);
-            Assert.InRange(controller.depthOfField.focusDistance, 9.9f, 10.1f);
+            Assert.InRange(halfway, 1, 11.9f);
+            Assert.InRange(controller.depthOfField.focusDistance, 11.9f, 12.1f);
         }
 
         [Fact]

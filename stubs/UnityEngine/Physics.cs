@@ -259,7 +259,8 @@ namespace UnityEngine
                     SendPair(pair, "OnTriggerEnter");
                 SendPair(pair, "OnTriggerStay");
             }
-            foreach (var pair in triggerPairs.Keys.Where(p => !current.ContainsKey(p)).ToList())
+            // As in Unity, a collider deactivated or destroyed inside a trigger sends no exit.
+            foreach (var pair in triggerPairs.Keys.Where(p => !current.ContainsKey(p) && p.Item1.Live && p.Item2.Live).ToList())
                 SendPair(pair, "OnTriggerExit");
             triggerPairs = current;
 

@@ -44,7 +44,7 @@ namespace UnityEngine.PostProcessing.Utilities
             float currentFocalDepth = _controller.depthOfField.focusDistance;
             // Measured along the camera's forward axis, so sideways offset of the target does not
             // change focus.
-            float targetDistance = Vector3.Dot(_target.position - transform.position, transform.forward); // Target distance
+            float targetDistance = Vector3.Dot(_target.position - transform.position, transform.forward) + _offset; // Target distance
             // Holds the frame time step, not a depth.
             float focalDepth = Time.deltaTime;
 
