@@ -566,22 +566,22 @@ public class PlayerController : MonoBehaviour {
 		RaycastHit hit;
 		// Layer 14 is left out so the ray does not hit the player itself.
 		LayerMask mask = ~(1 << 14);
-		bool x =  Physics.Raycast(transform.position, -Vector3.up, out hit, distToGround + 0.01f, mask); //nicht Spieler
+		bool hasHit =  Physics.Raycast(transform.position, -Vector3.up, out hit, distToGround + 0.01f, mask); //nicht Spieler
 		try {
 			// Holding jump on a saw costs half its singleHit on every grounded check. Any
 			// exception here is swallowed.
-			if (x && hit.transform.tag == "saw" && Input.GetAxis("Jump") > 0) {
+			if (hasHit && hit.transform.tag == "saw" && Input.GetAxis("Jump") > 0) {
 				HurtPlayer(hit.transform.GetComponent<SawMovementScript>().singleHit / 2, "fall");
 			}
 		} catch (System.Exception) {}
 
 		// Only objects tagged "floor" or "saw" count as ground.
-		return x && (hit.transform.tag == "floor" || hit.transform.tag == "saw"); //Wenn trozdem ein hit stattfindet
+		return hasHit && (hit.transform.tag == "floor" || hit.transform.tag == "saw"); //Wenn trozdem ein hit stattfindet
 	}
 	//Gibt den Boden aus auf dem der Spieler ist
 	GameObject GetFloor() {
 		RaycastHit hit;
-		bool x =  Physics.Raycast(transform.position, -Vector3.up, out hit, distToGround + 0.01f, ~(1 << 14)); //nicht Spieler
+		Physics.Raycast(transform.position, -Vector3.up, out hit, distToGround + 0.01f, ~(1 << 14)); //nicht Spieler
 
 		// Call this only after IsGrounded succeeded. On a miss, hit.collider is null.
 		return hit.collider.gameObject;

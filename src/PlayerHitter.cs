@@ -19,15 +19,15 @@ public class PlayerHitter : MonoBehaviour {
 				if(normalizedTime < 0.37037037037037035f || normalizedTime > 0.4444444444444444f) { return; }
 			}
 
-			PlayerController choc = other.transform.parent.gameObject.GetComponent<PlayerController>();
-			if(choc.GetHP() == PlayerController.DEAD) {
+			PlayerController player = other.transform.parent.gameObject.GetComponent<PlayerController>();
+			if(player.GetHP() == PlayerController.DEAD) {
 				return;
 			}
 
 			// Pushes the player away from the hitter and up, and locks movement for 0.5 s.
-			choc.hurtTime = 0.5f;
-			choc.body.velocity += ((choc.transform.position.x > transform.position.x ? Vector3.right : Vector3.left) + Vector3.up) * hitPower;
-			choc.HurtPlayer(damage, "Skeleton hit");
+			player.hurtTime = 0.5f;
+			player.body.velocity += ((player.transform.position.x > transform.position.x ? Vector3.right : Vector3.left) + Vector3.up) * hitPower;
+			player.HurtPlayer(damage, "Skeleton hit");
 		}
 	}
 }

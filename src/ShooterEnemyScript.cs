@@ -51,7 +51,7 @@ public class ShooterEnemyScript : EnemyScript {
 			if(repeatingFloat >= 0.07228045f && repeatingFloat <= 0.18070112f){
 				// Cooldown of 20 Update calls, counted down below.
 				shootOverheat = 20;
-				GameObject bul = Instantiate (bullet) as GameObject;
+				GameObject bul = Instantiate (bullet);
 				bul.transform.parent = transform.parent;
 				bul.transform.position = muzzle.transform.position;
 				// If the target has no PlayerController or camera, the bullet is destroyed rather
@@ -106,14 +106,14 @@ public class ShooterEnemyScript : EnemyScript {
 	/// </summary>
 	void LateUpdate () {
 		if (state == EnemyState.Shooting) {
-			float deltaZ = transform.position.x - target.transform.position.x;
+			float deltaX = transform.position.x - target.transform.position.x;
 			float deltaY = transform.position.y - target.transform.position.y;
 			if (target.transform.position.x < transform.position.x) {
 				spine.transform.eulerAngles +=
-					new Vector3 (Mathf.Atan2 (deltaY, deltaZ) * 180 / Mathf.PI + 15, 0, -Mathf.Atan2 (deltaY, deltaZ) * 180 / Mathf.PI - 15);
+					new Vector3 (Mathf.Atan2 (deltaY, deltaX) * 180 / Mathf.PI + 15, 0, -Mathf.Atan2 (deltaY, deltaX) * 180 / Mathf.PI - 15);
 			} else {
 				spine.transform.eulerAngles +=
-					new Vector3 (Mathf.Atan2 (deltaY, deltaZ) * 180 / Mathf.PI - 15, 180, Mathf.Atan2 (deltaY, deltaZ) * 180 / Mathf.PI - 15);
+					new Vector3 (Mathf.Atan2 (deltaY, deltaX) * 180 / Mathf.PI - 15, 180, Mathf.Atan2 (deltaY, deltaX) * 180 / Mathf.PI - 15);
 			}
 		}
 	}

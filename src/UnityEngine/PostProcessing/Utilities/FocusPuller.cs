@@ -45,14 +45,13 @@ namespace UnityEngine.PostProcessing.Utilities
             // Measured along the camera's forward axis, so sideways offset of the target does not
             // change focus.
             float targetDistance = Vector3.Dot(_target.position - transform.position, transform.forward) + _offset; // Target distance
-            // Holds the frame time step, not a depth.
-            float focalDepth = Time.deltaTime;
+            float deltaTime = Time.deltaTime;
 
             // Fighting overshoot
-            float v = _velocity - (currentFocalDepth - targetDistance) * speed * speed * focalDepth;
-            float x = 1f + speed * focalDepth;
+            float v = _velocity - (currentFocalDepth - targetDistance) * speed * speed * deltaTime;
+            float x = 1f + speed * deltaTime;
             _velocity = v / (x * x);
-            float newFocalDepth = currentFocalDepth + _velocity * focalDepth;
+            float newFocalDepth = currentFocalDepth + _velocity * deltaTime;
             _controller.depthOfField.focusDistance = newFocalDepth;
         }
     }
