@@ -43,7 +43,7 @@ public class BulletScript : MonoBehaviour
         if (collider.gameObject.tag == "Player" && hurtsPlayer)
         {
             PlayerController player = collider.gameObject.GetComponentInParent<PlayerController>();
-            if (player.GetHP() == 1488)
+            if (player.GetHP() == PlayerController.DEAD)
             {
                 return;
             }

@@ -16,7 +16,7 @@ public class ExitScript : MonoBehaviour {
         {
             // The levelFinished flag makes NextLevel run only once, even if the trigger fires
             // again.
-            if (map.player.GetHP() != 1488 && map.player.levelFinished==false)
+            if (map.player.GetHP() != PlayerController.DEAD && map.player.levelFinished==false)
             {
                 map.NextLevel();
             }

@@ -26,11 +26,11 @@ public class HitScreenScript : MonoBehaviour
         
     }
     /// <summary>
-    /// Skipped at HP 1488, the value this game checks as a special player state.
+    /// Skipped while the player is dead.
     /// </summary>
     public void StartHit(float power,PlayerController player)
     {
-        if(player.GetHP()!=1488)
+        if(player.GetHP()!=PlayerController.DEAD)
         hit=StartCoroutine(SingleHit(power));
     }
     /// <summary>

@@ -437,12 +437,12 @@ public class MapBuilderScript : MonoBehaviour {
 	void CreateTorch(int i, int j, GameObject whichBlock) {
 		CreateWalls(i, j, prefabs[0], false);
 
-		GameObject clone = InstantiateABlock(0, -0.5f, 0, whichBlock);
+		GameObject clone = InstantiateABlock(0, -halfBlock, 0, whichBlock);
 
 		int a = UnityEngine.Random.Range(0, 2);
 
 		if (a == 0) {
-			clone.transform.Rotate(0, 180, 0);
+			clone.transform.Rotate(0, halfRotation, 0);
 		}
 
 		if (clone.name.Contains("Sign"))
@@ -516,10 +516,10 @@ public class MapBuilderScript : MonoBehaviour {
 		} else {
 			if (i > 0 && source.GetPixel(i - 1, j) == colors[1]) {
 				spikeClone = InstantiateABlock(-halfBlock, 0, 0, whichBlock);
-				spikeClone.transform.Rotate(new Vector3(0, 90, 0));
+				spikeClone.transform.Rotate(new Vector3(0, quaterRotation, 0));
 			} else {
 				spikeClone = InstantiateABlock(2 - halfBlock, 0, 0, whichBlock);
-				spikeClone.transform.Rotate(new Vector3(0, -90, 0));
+				spikeClone.transform.Rotate(new Vector3(0, -quaterRotation, 0));
 			}
 			isIndependent = true;
 		}
@@ -643,7 +643,7 @@ public class MapBuilderScript : MonoBehaviour {
 			  AddToCrystalCombo(crystalContainer);
 		  } else if (UnityEngine.Random.Range(0f, 1f) < stoneChance / 7f) {
 			  GameObject crystalLightContainer = InstantiateABlock(0, 0, 0, crystalLight);
-			  crystalLightContainer.transform.Rotate(new Vector3(0, 180, 0));
+			  crystalLightContainer.transform.Rotate(new Vector3(0, halfRotation, 0));
 			  GameObject crystalContainer = InstantiateABlock(0, 0, -0.75f, crystal);
 			  crystalContainer.transform.Translate(new Vector3(0, 0, UnityEngine.Random.Range(-0.4f, -0.2f)));
 			  crystalContainer.transform.Rotate(new Vector3(UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360)));
@@ -735,8 +735,8 @@ public class MapBuilderScript : MonoBehaviour {
 		lWall2.GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(1, source.height);
 		rWall2.GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(1, source.height);
 
-		rightWall.transform.position = new Vector3(source.width - 0.5f, 0);
-		topWall.transform.position = new Vector3(0, source.height - 0.5f);
+		rightWall.transform.position = new Vector3(source.width - halfBlock, 0);
+		topWall.transform.position = new Vector3(0, source.height - halfBlock);
 
 	}
 

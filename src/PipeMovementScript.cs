@@ -123,8 +123,8 @@ public class PipeMovementScript : MovementScript
         if (!isGoingDown || collision.other.gameObject.tag != "Player") //если выезжает труба или столкнувшийся объект не является игроком, то выходим
             return;
         PlayerController player = collision.other.gameObject.GetComponent<PlayerController>(); //текущим словом - игрок
-        // A player whose HP equals this exact value is not killed.
-        if (player.GetHP() == 1488) //если у нас бог - то выходим
+        // A dead player is not killed again.
+        if (player.GetHP() == PlayerController.DEAD) //если у нас бог - то выходим
             return;
         player.audioFallDie.Play();
         player.Die("kolotushka"); //убиваем столкнувшегося

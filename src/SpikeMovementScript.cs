@@ -59,7 +59,7 @@ public class SpikeMovementScript : MovementScript {
 	void OnCollisionEnter(Collision collision){
 		if (collision.other.gameObject.tag == "Player") {
 			PlayerController player = collision.other.gameObject.GetComponent<PlayerController>();
-			if(player.GetHP () == 1488){
+			if(player.GetHP () == PlayerController.DEAD){
 				return;
 			}
 			player.hurtTime = 0.5f;
