@@ -191,39 +191,39 @@ public class MapBuilderScript : MonoBehaviour {
 	void DoNothing() {	}
 
 	void CombineStuffs() {
-		GameObject combination = new GameObject();
-		combination.name = "blockCombination";
-		combination.AddComponent<MeshFilter>();
-		combination.AddComponent<MeshRenderer>();
-		combination.transform.parent = transform;
-		combination.GetComponent<MeshRenderer>().material = blockMaterial;
+		GameObject combinationBlock = new GameObject();
+		combinationBlock.name = "blockCombination";
+		combinationBlock.AddComponent<MeshFilter>();
+		combinationBlock.AddComponent<MeshRenderer>();
+		combinationBlock.transform.parent = transform;
+		combinationBlock.GetComponent<MeshRenderer>().material = blockMaterial;
 		Mesh mesh = new Mesh();
 		mesh.CombineMeshes(blockCombos.ToArray());
-		combination.GetComponent<MeshFilter>().mesh = mesh;
-		combination.layer = LayerMask.NameToLayer("Combination");
+		combinationBlock.GetComponent<MeshFilter>().mesh = mesh;
+		combinationBlock.layer = LayerMask.NameToLayer("Combination");
 		
 
-		GameObject combination1 = new GameObject();
-		combination1.name = "stoneCombination";
-		combination1.AddComponent<MeshFilter>();
-		combination1.AddComponent<MeshRenderer>();
-		combination1.transform.parent = transform;
-		combination1.GetComponent<MeshRenderer>().material = stoneMaterial;
+		GameObject combinationStone = new GameObject();
+		combinationStone.name = "stoneCombination";
+		combinationStone.AddComponent<MeshFilter>();
+		combinationStone.AddComponent<MeshRenderer>();
+		combinationStone.transform.parent = transform;
+		combinationStone.GetComponent<MeshRenderer>().material = stoneMaterial;
 		Mesh stoneMesh = new Mesh();
 		stoneMesh.CombineMeshes(stoneCombos.ToArray());
-		combination1.GetComponent<MeshFilter>().mesh = stoneMesh;
-		combination1.layer = LayerMask.NameToLayer("Combination");
+		combinationStone.GetComponent<MeshFilter>().mesh = stoneMesh;
+		combinationStone.layer = LayerMask.NameToLayer("Combination");
 
-		GameObject combination2 = new GameObject();
-		combination2.name = "crystalCombination";
-		combination2.AddComponent<MeshFilter>();
-		combination2.AddComponent<MeshRenderer>();
-		combination2.transform.parent = transform;
-		combination2.GetComponent<MeshRenderer>().material = crystalMaterial;
+		GameObject combinationCrystal = new GameObject();
+		combinationCrystal.name = "crystalCombination";
+		combinationCrystal.AddComponent<MeshFilter>();
+		combinationCrystal.AddComponent<MeshRenderer>();
+		combinationCrystal.transform.parent = transform;
+		combinationCrystal.GetComponent<MeshRenderer>().material = crystalMaterial;
 		Mesh crystalMesh = new Mesh();
 		crystalMesh.CombineMeshes(crystalCombos.ToArray());
-		combination2.GetComponent<MeshFilter>().mesh = crystalMesh;
-		combination2.layer = LayerMask.NameToLayer("Combination");
+		combinationCrystal.GetComponent<MeshFilter>().mesh = crystalMesh;
+		combinationCrystal.layer = LayerMask.NameToLayer("Combination");
 
 		GameObject combinationAll = new GameObject();
 		combinationAll.name = "AllCombination";
@@ -231,9 +231,9 @@ public class MapBuilderScript : MonoBehaviour {
 		combinationAll.AddComponent<MeshRenderer>();
 		combinationAll.transform.parent = transform;
 		Mesh megaMesh = new Mesh();
-		AddToAllCombo(combination);
-		AddToAllCombo(combination1);
-		AddToAllCombo(combination2);
+		AddToAllCombo(combinationBlock);
+		AddToAllCombo(combinationStone);
+		AddToAllCombo(combinationCrystal);
 		// Passing false keeps each combined mesh as its own submesh, in order block, stone,
 		// crystal. That order must match the material array below.
 		megaMesh.CombineMeshes(allCombos.ToArray(), false);
@@ -255,9 +255,9 @@ public class MapBuilderScript : MonoBehaviour {
 				return;
 			}
 			GameObject block = potentialCoinHolders[r.Next(potentialCoinHolders.Count)];
-			GameObject h = Instantiate(health);
-			h.transform.parent = this.gameObject.transform;
-			h.transform.position = block.transform.position + new Vector3(0, 1, 0) +
+			GameObject healthInstance = Instantiate(health);
+			healthInstance.transform.parent = this.gameObject.transform;
+			healthInstance.transform.position = block.transform.position + new Vector3(0, 1, 0) +
 				new Vector3(0, (block.transform.position.y == -0.5f ? -0.5f : 0)); //that's ugly, but I don't have time to refactor this code
 
 
@@ -338,7 +338,7 @@ public class MapBuilderScript : MonoBehaviour {
 		s.width = width;
 		s.height = height;
 		s.isHoriznotal = isHoriznotal;
-		s.GetComponent<ShiftBlockScript>().sound.volume = levels.mls.volume;
+		s.sound.volume = levels.mls.volume;
 
 	}
 
@@ -439,9 +439,7 @@ public class MapBuilderScript : MonoBehaviour {
 
 		GameObject clone = InstantiateABlock(0, -halfBlock, 0, whichBlock);
 
-		int a = UnityEngine.Random.Range(0, 2);
-
-		if (a == 0) {
+		if (UnityEngine.Random.Range(0, 2) == 0) {
 			clone.transform.Rotate(0, halfRotation, 0);
 		}
 

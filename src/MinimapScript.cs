@@ -50,18 +50,17 @@ public class MinimapScript : MonoBehaviour
     public void GetCameraReady()
     {
         var camera = GetComponent<Camera>();
-        var sizeRatio = (float) source.width / (float) source.height;
+        var sizeRatio = (float) source.width / source.height;
         // Вычисление оптимального зума камеры и размеров её отровка
         if (sizeRatio >= 1f)
         {
-            // source.width / 2 is integer division before the cast, so a width of 33 gives a size
-            // of 16, not 16.5.
-            camera.orthographicSize = (float) (source.width / 2);
+            // source.width / 2 is integer division, so a width of 33 gives a size of 16, not 16.5.
+            camera.orthographicSize = source.width / 2;
             
         }
         else
         {
-            camera.orthographicSize = (float) (source.height / 2);
+            camera.orthographicSize = source.height / 2;
         }
         // The viewport rect is normalized, so any source width of 4 or more gives a width of at
         // least 1 and fills the screen.
