@@ -16,7 +16,7 @@ public class ExampleWheelController : MonoBehaviour
     void Start()
     {
         m_Rigidbody = GetComponent<Rigidbody>();
-        // Raised above Unity's default limit so the wheel can keep spinning up. Line 85 normalises
+        // Raised above Unity's default limit so the wheel can keep spinning up. Update normalises
         // by this same 100.
         m_Rigidbody.maxAngularVelocity = 100f;
     }

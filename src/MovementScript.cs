@@ -6,7 +6,7 @@ public class MovementScript : MonoBehaviour {
 	public bool independent;
 
 
-	//Dummy zug√ºgung
+	//Dummy zugügung
 	public virtual IEnumerator MoveUpAndDown() {
 		yield return new WaitForSeconds(1);
 	}

@@ -105,7 +105,7 @@ public class PlayerController : MonoBehaviour {
 		//Die Deckabstandserkennungen vorbereiten
 		ceil.isTop = true;
 
-		//Maus einschlie√üen (Wichtig sehr f√ºr das Block-dreh-detection)
+		//Maus einschließen (Wichtig sehr für das Block-dreh-detection)
 		Screen.lockCursor = true;
 
 		cam.GetComponent<PlayerCameraScript>().mapLight = map.mapLight;
@@ -168,7 +168,7 @@ public class PlayerController : MonoBehaviour {
 		// Dropping z removes any roll the two rotations build up.
 		cam.transform.eulerAngles = new Vector3(cam.transform.eulerAngles.x, cam.transform.eulerAngles.y);
 
-		//Nicht au√üerhalb der Map sterben
+		//Nicht außerhalb der Map sterben
 		if(HP != DEAD) {
 			// The map spans 0..source.width by 0..source.height. Leaving it by more than one unit
 			// kills the player.
@@ -212,7 +212,7 @@ public class PlayerController : MonoBehaviour {
 			audioAim.Play();
 			armsAnim.CrossFade("AimShoot", 0.1f);
 		} else if(Input.GetMouseButton(1) && !isAiming) {
-			//Wenn rechte Taste gedr√ºckt wird
+			//Wenn rechte Taste gedrückt wird
 			isAiming = true;
 			audioAim.Play();
 			armsAnim.CrossFade("Aim", 0.1f);
@@ -273,11 +273,11 @@ public class PlayerController : MonoBehaviour {
 
 		// Each shot adds 0.2 s of cooldown, which gives about 5 shots per second. Shooting stops
 		// whenever timeScale is not 1, e.g. while paused.
-		if(isShooting && shootOverheat <= 0 && Time.timeScale == 1) { //Wenn der Spieler schie√üt
+		if(isShooting && shootOverheat <= 0 && Time.timeScale == 1) { //Wenn der Spieler schießt
 			shootOverheat += 0.2f;
 
 			if(carriedCrate==null) {
-				//Wend die schie√üendungszugung auch der map
+				//Wend die schießendungszugung auch der map
 				map.cross.PlayerShot();
 			
 				//Spielt den Schussklang ab
@@ -467,7 +467,7 @@ public class PlayerController : MonoBehaviour {
 					body.velocity = new Vector3 (-backSpeed / 2, body.velocity.y);
 				}
 			} else {
-				//Wird wei√ügemacht
+				//Wird weißgemacht
 				float vel = 0;
 
 				if (Input.GetAxis ("Movement") > 0) {
@@ -680,7 +680,7 @@ public class PlayerController : MonoBehaviour {
 		map.Respawn();
 	}
 
-	//Wird ausgef√ºrt wenn eine M√ºnze aufgehoben wird
+	//Wird ausgefürt wenn eine Münze aufgehoben wird
 	public void AddCoin() {
 		coins++;
 

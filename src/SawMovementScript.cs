@@ -39,7 +39,7 @@ public class SawMovementScript : MovementScript {
 			Vector3 delta = Vector3.down * maxDistance * Time.deltaTime / waitTime;
 			distance += delta.magnitude;
 
-			//√úberfl√ºssige Distance wird weggezogen
+			//Überflüssige Distance wird weggezogen
 			if(distance > maxDistance) {
 				// The last step is trimmed so the travel is exactly maxDistance.
 				delta = delta.normalized * (delta.magnitude - (distance - maxDistance));
@@ -60,7 +60,7 @@ public class SawMovementScript : MovementScript {
 			Vector3 delta = Vector3.up * maxDistance * Time.deltaTime / waitTime;
 			distance += delta.magnitude;
 
-			//√úberfl√ºssige Distance wird weggezogen
+			//Überflüssige Distance wird weggezogen
 			if(distance > maxDistance) {
 				delta = delta.normalized * (delta.magnitude - (distance - maxDistance));
 			}
